@@ -125,8 +125,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
             }
 
             // A frozen car (from CarStop or a stay collision) is released after it has accumulated
-            // more than one second of frozen time; the accumulator is never reset here, so after
-            // the first release later freezes are undone on the next frame.
+            // more than one second of frozen time; the accumulator restarts on release.
             if (!DisableConstraintChanges)
             {
                 if (Rigidbody.constraints != RigidbodyConstraints.None)
@@ -135,6 +134,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
                     if (stopForSecondsTimer > 1.0f)
                     {
                         Rigidbody.constraints = RigidbodyConstraints.None;
+                        stopForSecondsTimer = 0.0f;
                     }
                 }
             }
@@ -414,7 +414,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
         }
     }
 
-    public void AddDamage(int damage, bool frieldyFire)
+    public void AddDamage(int damage, bool frieldyFire = false)
     {
         SetDamage(CarDamage + damage, frieldyFire);
     }

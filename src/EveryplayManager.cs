@@ -29,11 +29,8 @@ public class EveryplayManager : Singleton<EveryplayManager>
         Everyplay.SetMetadata("score", score);
 	}
 
-    /// <summary>
-    /// Always reports unsupported, whatever the platform.
-    /// </summary>
     public bool CheckIfSupported()
     {
-        return false;
+        return Everyplay.IsSupported();
     }
 }

@@ -10,8 +10,7 @@ public class Gear : MonoBehaviour
 
     private void AttachSockets()
     {
-        // Always uses the first socket; CarSocket is not read here.
-        var socket = CarScript.Instance.sockets[0];
+        var socket = CarScript.Instance.sockets[(int)CarSocket];
         transform.SetParent(socket);
         transform.localPosition = Vector3.zero;
     }

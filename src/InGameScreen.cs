@@ -71,7 +71,7 @@ public class InGameScreen : GameScreen, IPUpdate
 
 		screenType = GameScreens.InGame;
 		// Cleared on every entry, so a run starts with no watched video recorded.
-		PlayerPrefs.SetInt ("WatchedVideo", 0);
+		PlayerPrefs.SetInt ("WatchedVideoForMissions", 0);
 
 		if(PlayerPrefs.GetInt("MuteOption", 0) == 1)
 		{

@@ -1,0 +1,7 @@
+/// <summary>
+/// An object updated each physics step by DefaultPUpdate.
+/// </summary>
+public interface IPFixedUpdate
+{
+    void PFixedUpdate();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// An object updated each frame by DefaultPUpdate.
+/// </summary>
+public interface IPUpdate
+{
+    void PUpdate();
+}
