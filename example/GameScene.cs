@@ -405,6 +405,11 @@ namespace Example
                     GameObject mine = EngineLoop.NewPrefab("EnemyMineDrop", typeof(BoxCollider), typeof(EnemyGearDrop));
                     mine.GetComponent<BoxCollider>().isTrigger = true;
                     mine.GetComponent<BoxCollider>().center = new Vector3(0f, 0.6f, 0f);
+                    mine.GetComponent<EnemyGearDrop>().damage = 15;
+                    mine.GetComponent<EnemyGearDrop>().persistence = 10f;
+                    mine.GetComponent<EnemyGearDrop>().explosion = true;
+                    // Its own mines, dropped under it, leave it whole.
+                    car.FriendlyFire = false;
                     car._enemyGear = EnemyGear(go, EnemyGearScript.SubCategory.Mines, 15, 25, 3f, mine);
                     car._enemyGear.GetComponent<EnemyGearScript>().persistence = 10f;
                 }
@@ -420,7 +425,7 @@ namespace Example
             GameObject rocket = EngineLoop.NewPrefab(name, typeof(BoxCollider), typeof(GearMoveTowardsPlayer));
             BoxCollider box = rocket.GetComponent<BoxCollider>();
             box.isTrigger = true;
-            box.size = new Vector3(1f, 3f, 2f);
+            box.size = new Vector3(1f, 6f, 2f);
             return rocket;
         }
 

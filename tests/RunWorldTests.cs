@@ -325,10 +325,11 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J21_EnemyGunsHitThePlayer()
+    public void J21_EnemyGunsAndMinesHitThePlayer()
     {
         Quiet();
         StartRun();
+        Crawl();
         int armed = Array.FindIndex(ItemManager.Instance.enemyCarMesh, p => p != null
             && p.GetComponentsInChildren<EnemyGearScript>(true).Any(g => g.subCategory == EnemyGearScript.SubCategory.SMG));
         Assert.True(armed >= 0);
@@ -336,6 +337,24 @@ public class RunWorldTests : GameTest
         EnemyGearScript gun = car.GetComponentInChildren<EnemyGearScript>();
         Host.Wait(gun.cooldown + 1.0f);
         Assert.True(Game.carDamage >= gun.damage);
+
+        // A Leviathan drops a mine behind it; the player's car that runs into it takes its damage.
+        car.gameObject.SetActive(false);
+        EnemyCar layer = Parked(Enemy.Leviathan, new Vector3(0, 0, 30));
+        Host.Wait(layer.GetComponentInChildren<EnemyGearScript>().cooldown + 1.0f);
+        GameObject mine = GameObject.Find("EnemyMine");
+        Assert.True(mine != null);
+        int before = Game.carDamage;
+        Car.transform.position = mine.transform.position;
+        Host.Wait(0.1f);
+        Assert.True(Game.carDamage > before);
+
+        // A Gargantua's rocket flies to the player's car and hits it.
+        layer.gameObject.SetActive(false);
+        EnemyGearScript rpg = Parked(Enemy.Gargantua, new Vector3(0, 0, 30)).GetComponentInChildren<EnemyGearScript>();
+        before = Game.carDamage;
+        Host.Wait(rpg.cooldown + 3.0f);
+        Assert.True(Game.carDamage >= before + rpg.damage);
     }
 
     [Fact]
