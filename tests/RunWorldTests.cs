@@ -417,6 +417,14 @@ public class RunWorldTests : GameTest
         Assert.Equal(damage + GameParams.barrelDamage, Game.carDamage);
         Assert.False(barrel.gameObject.activeSelf);
 
+        // On ice the wheels lose their grip: the car gathers speed far slower.
+        Car.transform.position = Object.FindObjectOfType<IcePool>().transform.position;
+        Car.Rigidbody.velocity = Vector3.zero;
+        Host.Press(KeyCode.UpArrow);
+        Host.Wait(0.5f);
+        Host.Release(KeyCode.UpArrow);
+        Assert.InRange(Car.Rigidbody.velocity.magnitude, 0.1f, 2.0f);
+
         AcidPool acid = Object.FindObjectOfType<AcidPool>();
         EnemyCar car = Parked(Enemy.CommonA, acid.transform.position - Car.transform.position);
         Car.transform.position = acid.transform.position + new Vector3(6, 0, 6);
