@@ -171,6 +171,12 @@ namespace Example
             box.size = new Vector3(2f, 1f, 4f);
             box.center = new Vector3(0f, 0.5f, 0f);
             Parts.Obj(car.transform, "CarMesh", typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = Parts.Material("PlayerCar", Color.red);
+            // The 3D name tag over the car, sized for the language.
+            FontSizeFixes tag = Parts.Obj(car.transform, "NameTag", typeof(TextMesh), typeof(FontSizeFixes)).GetComponent<FontSizeFixes>();
+            tag.textLabel = tag.GetComponent<TextMesh>();
+            tag.europeanFontSizeFix = 0.1f;
+            tag.russianFontSizeFix = 0.08f;
+            tag.chineseFontSizeFix = 0.12f;
 
             var sockets = new[]
             {
@@ -499,6 +505,8 @@ namespace Example
         {
             GameObject go = EngineLoop.NewPrefab(name, typeof(BoxCollider), typeof(AudioSource), typeof(GearScript));
             go.GetComponent<BoxCollider>().isTrigger = true;
+            // Only contact gear touches with its box; on a gun it would burst the gun's own rockets.
+            go.GetComponent<BoxCollider>().enabled = category == GearScript.Category.Contact;
             GearScript gear = go.GetComponent<GearScript>();
             gear.category = category;
             gear.subCategory = sub;
@@ -576,6 +584,18 @@ namespace Example
                 s.sunshineScript = sunshine;
                 s.logo = Parts.Ui(s.transform, "logo", typeof(Image));
                 s.startButtons = Parts.Ui(s.transform, "startButtons");
+                // The start title is a localised label: its position and size follow the language.
+                Text title = Parts.Ui<Text>(s.startButtons.transform, "titleTxt");
+                FontFixes move = Parts.Add(title.gameObject, typeof(FontFixes)).GetComponent<FontFixes>();
+                move.textRect = title.rectTransform;
+                move.europeanFontHeightFix = 0f;
+                move.russianFontHeightFix = -4f;
+                move.chineseFontHeightFix = 6f;
+                FontSizeFixesUI size = Parts.Add(title.gameObject, typeof(FontSizeFixesUI)).GetComponent<FontSizeFixesUI>();
+                size.textLabel = title;
+                size.europeanFontSizeFix = 40;
+                size.russianFontSizeFix = 34;
+                size.chineseFontSizeFix = 44;
                 Parts.Button(s.startButtons.transform, "InGameScreen.StartGame");
                 s.selectMapBtnImg = Parts.Button(s.startButtons.transform, "InGameScreen.OpenMapScreen").GetComponent<Image>();
                 s.selectItemBtnImg = Parts.Button(s.startButtons.transform, "InGameScreen.OpenCarsScreen").GetComponent<Image>();

@@ -74,6 +74,12 @@ namespace Example
             {
                 throw new ArgumentException("no public method " + typeAndMethod + (arg.HasValue ? "(int)" : "()"));
             }
+            // A button shown as not pressable takes no press.
+            string label = typeAndMethod + (arg.HasValue ? " " + arg.Value : "");
+            if (Active(typeof(Button)).Cast<Button>().Any(b => b.name == label && !b.interactable))
+            {
+                throw new InvalidOperationException(label + " is not pressable");
+            }
             Component target = Active(type).FirstOrDefault();
             if (target == null)
             {

@@ -195,33 +195,18 @@ public class CoreScreensTests : GameTest
     [Fact]
     public void J29_LabelsTakeTheirLanguageValues()
     {
-        foreach (var lang in new[] { ("de", 1f), ("ru", 2f), ("zh", 3f), ("ja", 3f) })
+        foreach (var lang in new[] { ("de", 0), ("ru", 1), ("zh", 2), ("ja", 2) })
         {
             Host.StartGame(lang.Item1);
-            GameObject prefab = EngineLoop.NewPrefab("Label", typeof(RectTransform), typeof(Text), typeof(TextMesh),
-                typeof(FontFixes), typeof(FontSizeFixes), typeof(FontSizeFixesUI));
-            prefab.GetComponent<RectTransform>().anchoredPosition = new Vector2(5f, 10f);
-            var move = prefab.GetComponent<FontFixes>();
-            move.textRect = prefab.GetComponent<RectTransform>();
-            move.europeanFontHeightFix = 1f;
-            move.russianFontHeightFix = 2f;
-            move.chineseFontHeightFix = 3f;
-            var size = prefab.GetComponent<FontSizeFixes>();
-            size.textLabel = prefab.GetComponent<TextMesh>();
-            size.europeanFontSizeFix = 1f;
-            size.russianFontSizeFix = 2f;
-            size.chineseFontSizeFix = 3f;
-            var sizeUI = prefab.GetComponent<FontSizeFixesUI>();
-            sizeUI.textLabel = prefab.GetComponent<Text>();
-            sizeUI.europeanFontSizeFix = 1;
-            sizeUI.russianFontSizeFix = 2;
-            sizeUI.chineseFontSizeFix = 3;
-
-            GameObject label = Object.Instantiate(prefab);
-            Host.Wait(0.05f);
-            Assert.Equal(new Vector2(5f, 10f + lang.Item2), label.GetComponent<RectTransform>().anchoredPosition);
-            Assert.Equal(lang.Item2, label.GetComponent<TextMesh>().characterSize);
-            Assert.Equal((int)lang.Item2, label.GetComponent<Text>().fontSize);
+            FontFixes move = Object.FindObjectOfType<FontFixes>();
+            FontSizeFixesUI sizeUI = Object.FindObjectOfType<FontSizeFixesUI>();
+            FontSizeFixes size = Object.FindObjectOfType<FontSizeFixes>();
+            float[] moves = { move.europeanFontHeightFix, move.russianFontHeightFix, move.chineseFontHeightFix };
+            int[] sizesUI = { sizeUI.europeanFontSizeFix, sizeUI.russianFontSizeFix, sizeUI.chineseFontSizeFix };
+            float[] sizes = { size.europeanFontSizeFix, size.russianFontSizeFix, size.chineseFontSizeFix };
+            Assert.Equal(moves[lang.Item2], move.textRect.anchoredPosition.y);
+            Assert.Equal(sizesUI[lang.Item2], sizeUI.textLabel.fontSize);
+            Assert.Equal(sizes[lang.Item2], size.textLabel.characterSize);
         }
     }
 

@@ -72,6 +72,9 @@ public class MissionsTests : GameTest
     public void J9_PauseShowsMissionsAndEscapeResumes()
     {
         StartRun();
+        CameraScript.Instance.CameraShake();
+        Host.Wait(0.5f);
+        InGameScreen.Instance.EnlargeCashAnim();
         var pause = Pause();
 
         Assert.NotNull(pause);
@@ -90,6 +93,8 @@ public class MissionsTests : GameTest
         Assert.Equal(1.0f, Time.timeScale);
         Assert.Equal(1.0f, AudioListener.volume);
         Assert.Equal(GameManager.GameStatus.During, GameManager.gameStatus);
+        Assert.Equal(0.0f, CameraScript.Instance.cameraShakeAmount);
+        Assert.Equal(Vector3.one, InGameScreen.Instance.cashRectTransform.localScale);
     }
 
     [Fact]
@@ -170,6 +175,10 @@ public class MissionsTests : GameTest
         Host.Wait(0.5f);
 
         Assert.Equal(GameManager.GameScene.Winter, GameManager.LoadedGameScene);
+        GameObject winterRoot = Game.sceneRoots[(int)GameManager.GameScene.Winter];
+        Assert.True(winterRoot.activeSelf && !Game.sceneRoots[(int)GameManager.GameScene.Desert].activeSelf);
+        Assert.True(SpawnPoints.Instance.transform.IsChildOf(winterRoot.transform));
+        Assert.True(CameraScript.Instance.Snowstorm.enabled && !CameraScript.Instance.Sandstorm.enabled);
         Assert.Equal(GameScreens.InGame, Current);
         Assert.Equal(GameManager.GameStatus.Start, GameManager.gameStatus);
 
@@ -225,7 +234,7 @@ public class MissionsTests : GameTest
         Assert.False(gift.returnButton.interactable);
 
         Host.Wait(4.0f);
-        Assert.True(gift.returnButton.interactable);
+        Assert.True(gift.returnButton.interactable && gift.oilTankCompleteSfx.isPlaying);
         Assert.Equal((cash + GameParams.giftCoins).ToString(), gift.cashTxt.text);
 
         Host.Click("FreeGiftScreen.GoBack");

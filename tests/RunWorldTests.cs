@@ -180,6 +180,8 @@ public class RunWorldTests : GameTest
         Assert.Equal(GameManager.GameStatus.Finish, Status);
         Assert.Equal(Game.playerScore, PlayerPrefs.GetInt("PlayerScore"));
         Assert.Same(InGameScreen.Instance.wastedSprite, InGameScreen.Instance.wastedImg.sprite);
+        string blast = ParticleManager.Instance.particles[(int)ParticleManager.Type.CarBigExplosion].name + "(Clone)";
+        Assert.Contains(Car.GetComponentsInChildren<ParticleSystem>(), p => p.name == blast);
         Assert.True(near.IsDead);
         Host.Wait(1.5f);
         Assert.True(Time.timeScale < 0.5f);
@@ -205,6 +207,9 @@ public class RunWorldTests : GameTest
         Host.Wait(2.0f);
         Assert.Equal(GameManager.GameStatus.Finish, Status);
         Assert.Same(InGameScreen.Instance.bustedSprite, InGameScreen.Instance.wastedImg.sprite);
+        Assert.Equal(Game.playerScore, PlayerPrefs.GetInt("PlayerScore"));
+        Host.Wait(4.5f);
+        Assert.Equal(GameScreens.Result, ScreenManager.Instance.currentScreen.screenType);
     }
 
     [Fact]
@@ -361,14 +366,18 @@ public class RunWorldTests : GameTest
     public void J22_PlayerGearFiresDropsAndBoosts()
     {
         Quiet();
-        UseGear(g => Is(g, GearScript.SubCategory.SMG) || Is(g, GearScript.SubCategory.Shotgun));
-        StartRun();
-        Crawl();
-        GearScript gun = GearScript.Instance;
-        Assert.Same(Car.transform, gun.transform.parent);
-        EnemyCar car = Parked(Enemy.CommonA, new Vector3(0, 0, -20));
-        Host.Wait(gun.cooldown + 1.5f);
-        Assert.True(car.CarDamage >= gun.damage);
+        // A gun and a launcher: the rocket flies to the car it was aimed at.
+        foreach (GearScript.SubCategory sub in new[] { GearScript.SubCategory.SMG, GearScript.SubCategory.RPGLauncher })
+        {
+            UseGear(g => Is(g, sub));
+            StartRun();
+            Crawl();
+            GearScript gun = GearScript.Instance;
+            Assert.Same(Car.transform, gun.transform.parent);
+            EnemyCar car = Parked(Enemy.CommonA, new Vector3(0, 0, -20));
+            Host.Wait(gun.cooldown + 1.5f);
+            Assert.True(car.CarDamage >= gun.damage);
+        }
 
         UseGear(g => Is(g, GearScript.SubCategory.Smoke));
         StartRun();
