@@ -175,7 +175,6 @@ namespace Example
         {
             DG.Tweening.DOTween.KillAll();
             EngineLoop.Reset();
-            typeof(DefaultPUpdate).GetMethod("ClearAll", BindingFlags.NonPublic | BindingFlags.Static)?.Invoke(null, null);
             Statics.Reset();
             UnityEngine.Analytics.Analytics.Clear();
             UnityEngine.Advertisements.Advertisement.SetTestAnswers(false, UnityEngine.Advertisements.ShowResult.Failed);

@@ -89,12 +89,6 @@ public class DefaultPUpdate : MonoBehaviour
         {
             if (runner == null)
             {
-                // A runner destroyed without its OnDestroy (or never made) leaves no registrations.
-                if (!ReferenceEquals(runner, null))
-                {
-                    ClearAll();
-                }
-
                 var go = new GameObject("DefaultPUpdate");
                 DontDestroyOnLoad(go);
                 runner = go.AddComponent<DefaultPUpdate>();
