@@ -23,8 +23,8 @@ namespace Example
             GameObject cameraGo = Parts.Root("Main Camera", typeof(Camera), typeof(AudioListener), typeof(SunshineCamera), typeof(Sunshine), typeof(CameraScript));
             GameObject car = Car();
             GameObject ground = Parts.Root("Ground", typeof(BoxCollider), typeof(ObjectIdentifier));
-            GameObject desert = Map("Desert", Enemy.CommonA, Enemy.Man, Enemy.DeathBuggy, Enemy.FireWall);
-            GameObject winter = Map("Winter", Enemy.CommonB, Enemy.Helicopter, Enemy.SoundBarrier, Enemy.BossFoot);
+            GameObject desert = Map("Desert", Enemy.CommonA, Enemy.Man, Enemy.DeathBuggy, Enemy.Leviathan, Enemy.FireWall);
+            GameObject winter = Map("Winter", Enemy.CommonB, Enemy.Helicopter, Enemy.SoundBarrier, Enemy.Gargantua, Enemy.BossFoot);
             GameObject canvas = Parts.Root("Canvas", typeof(RectTransform));
             GameObject screens = Parts.Root("ScreenManager", typeof(ScreenManager));
 
@@ -191,7 +191,8 @@ namespace Example
             for (int i = 0; i < wheels.Length; i++)
             {
                 GameObject wheel = Parts.Obj(car.transform, wheels[i], typeof(WheelCollider), typeof(BoxCollider), typeof(WheelEffects), typeof(WheelTrailRenderer));
-                wheel.transform.localPosition = new Vector3(i % 2 == 0 ? -1f : 1f, 0.3f, i < 2 ? 1.3f : -1.3f);
+                // Within the body's box, so a shot at the car meets the body before a wheel.
+                wheel.transform.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0.3f, i < 2 ? 1.3f : -1.3f);
                 BoxCollider trigger = wheel.GetComponent<BoxCollider>();
                 trigger.isTrigger = true;
                 trigger.size = new Vector3(0.4f, 0.7f, 0.7f);
@@ -210,7 +211,7 @@ namespace Example
 
         // ---- Maps ----
 
-        private static GameObject Map(string name, Enemy common, Enemy often, Enemy rare, Enemy triggered)
+        private static GameObject Map(string name, Enemy common, Enemy often, Enemy rare, Enemy boss, Enemy triggered)
         {
             GameObject map = Parts.Root(name);
             Transform t = map.transform;
@@ -242,6 +243,11 @@ namespace Example
             rareSpawner.SpawnPercentage = 50f;
             rareSpawner.SpawnPercentageIncreasePerAttempt = 25f;
             rareSpawner.Enemies = new List<EnemyRandomSpawner.EnemySpawn> { new EnemyRandomSpawner.EnemySpawn { EnemyToSpawn = rare } };
+            EnemyRandomSpawner bossSpawner = Parts.Obj(t, "EnemyRandomSpawnerBoss", typeof(EnemyRandomSpawner)).GetComponent<EnemyRandomSpawner>();
+            bossSpawner.SpawnAttemptTime = 15f;
+            bossSpawner.SpawnPercentage = 30f;
+            bossSpawner.SpawnPercentageIncreasePerAttempt = 20f;
+            bossSpawner.Enemies = new List<EnemyRandomSpawner.EnemySpawn> { new EnemyRandomSpawner.EnemySpawn { EnemyToSpawn = boss } };
 
             GameObject triggerGo = Zone(t, "EnemyTriggerSpawner", 0f, 120f, 30f, typeof(EnemyTriggerSpawner));
             EnemyTriggerSpawner triggerSpawner = triggerGo.GetComponent<EnemyTriggerSpawner>();
@@ -399,10 +405,12 @@ namespace Example
                 else if (id == Enemy.BossFoot)
                 {
                     car._enemyGear = EnemyGear(go, EnemyGearScript.SubCategory.SMG, 2, 20, 1f, null);
+                    // High over its long box, so shots aimed down at a car beside it clear the box.
+                    car._enemyGear.transform.localPosition = new Vector3(0f, 6f, 0f);
                 }
                 else if (id == Enemy.Gargantua)
                 {
-                    GameObject rocket = Rocket("EnemyRocket");
+                    GameObject rocket = Rocket("EnemyRocket", 6f);
                     rocket.GetComponent<GearMoveTowardsPlayer>().speed = 1f;
                     car._enemyGear = EnemyGear(go, EnemyGearScript.SubCategory.RPGLauncher, 20, 30, 4f, rocket);
                 }
@@ -425,13 +433,16 @@ namespace Example
             return prefabs;
         }
 
-        /// <summary>A projectile whose trigger reaches down to the cars it flies over.</summary>
-        private static GameObject Rocket(string name)
+        /// <summary>
+        /// A projectile whose trigger reaches down to the roofs of the cars it flies over; the
+        /// player's flies lower, and its trigger stays above the player's own wheels.
+        /// </summary>
+        private static GameObject Rocket(string name, float height)
         {
             GameObject rocket = EngineLoop.NewPrefab(name, typeof(BoxCollider), typeof(GearMoveTowardsPlayer));
             BoxCollider box = rocket.GetComponent<BoxCollider>();
             box.isTrigger = true;
-            box.size = new Vector3(1f, 6f, 2f);
+            box.size = new Vector3(1f, height, 2f);
             return rocket;
         }
 
@@ -528,7 +539,7 @@ namespace Example
             }
             else if (sub == GearScript.SubCategory.RPGLauncher)
             {
-                gear.particle = Rocket("Rocket");
+                gear.particle = Rocket("Rocket", 3f);
             }
             else if (category != GearScript.Category.Contact)
             {

@@ -95,11 +95,26 @@ namespace Example
             }
         }
 
+        /// <summary>A pointer drag on the active ScrollRect: Mouse0 held, its content moved by dy, let go.</summary>
+        public static void Drag(float dy)
+        {
+            ScrollRect scroll = Active(typeof(ScrollRect)).Cast<ScrollRect>().FirstOrDefault();
+            if (scroll == null)
+            {
+                throw new InvalidOperationException("no active ScrollRect");
+            }
+            Input.SetMouseButton(0, true);
+            EngineLoop.Step(Frame);
+            scroll.content.anchoredPosition += new Vector2(0f, dy);
+            EngineLoop.Step(Frame);
+            Input.SetMouseButton(0, false);
+        }
+
         /// <summary>One typed line; returns what it prints.</summary>
         public static string Run(string line)
         {
             string[] w = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            float seconds;
+            float seconds, dy;
             KeyCode key;
             int number = 0;
             if (w.Length == 2 && w[0] == "wait" && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) && seconds >= 0)
@@ -114,9 +129,13 @@ namespace Example
             {
                 Click(w[1], w.Length == 3 ? number : (int?)null);
             }
+            else if (w.Length == 2 && w[0] == "drag" && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+            {
+                Drag(dy);
+            }
             else
             {
-                return "unknown command: " + line.Trim() + " (wait SECONDS | press KEY | release KEY | click TYPE.METHOD [NUMBER])\n";
+                return "unknown command: " + line.Trim() + " (wait SECONDS | press KEY | release KEY | click TYPE.METHOD [NUMBER] | drag DY)\n";
             }
             return Screen();
         }

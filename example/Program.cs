@@ -5,7 +5,7 @@ namespace Example
     /// <summary>
     /// The console start: `dotnet run --project example [-- --language CODE]`. Launches the game at
     /// scene 0, then runs typed lines (wait SECONDS, press KEY, release KEY, click TYPE.METHOD
-    /// [NUMBER]) and prints the screen after each.
+    /// [NUMBER], drag DY) and prints the screen after each.
     /// </summary>
     public static class Program
     {

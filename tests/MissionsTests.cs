@@ -154,33 +154,36 @@ public class MissionsTests : GameTest
     [Fact]
     public void J12_MapSnapsAndPlayStartsANewRunOnIt()
     {
-        Host.Click("InGameScreen.OpenMapScreen");
-        Host.Wait(0.2f);
-        var map = Object.FindObjectOfType<MapScreen>();
-        var winter = map.Maps.First(m => m.Scene == GameManager.GameScene.Winter);
+        // The panel snaps to the map nearest its place: Winter first, Desert after a drag.
+        foreach (GameManager.GameScene scene in new[] { GameManager.GameScene.Winter, GameManager.GameScene.Desert })
+        {
+            Host.Click("InGameScreen.OpenMapScreen");
+            Host.Wait(0.2f);
+            var map = Object.FindObjectOfType<MapScreen>();
+            var data = map.Maps.First(m => m.Scene == scene);
+            if (scene == GameManager.GameScene.Desert)
+            {
+                Host.Run("drag -400");
+            }
+            Host.Wait(1.5f);
 
-        // A drag to the second map, then release.
-        Input.SetMouseButton(0, true);
-        map.Panel.anchoredPosition = new Vector2(0.0f, 300.0f);
-        Host.Wait(0.2f);
-        Input.SetMouseButton(0, false);
-        Host.Wait(1.5f);
+            Assert.Equal(scene == GameManager.GameScene.Winter ? 1 : -1, map.Panel.anchoredPosition.y / (map.Size / 4.0f), 2);
+            Assert.Equal(data.Name, map.MapName.text);
+            Assert.Equal(data.Description, map.MapDescription.text);
+            Assert.Equal(!data.Locked, map.PlayButton.gameObject.activeSelf);
 
-        Assert.Equal(map.Size / 4.0f, map.Panel.anchoredPosition.y, 1);
-        Assert.Equal(winter.Name, map.MapName.text);
-        Assert.Equal(winter.Description, map.MapDescription.text);
-        Assert.Equal(!winter.Locked, map.PlayButton.gameObject.activeSelf);
+            Host.Click("MapScreen.ButtonPressed");
+            Host.Wait(0.5f);
 
-        Host.Click("MapScreen.ButtonPressed");
-        Host.Wait(0.5f);
-
-        Assert.Equal(GameManager.GameScene.Winter, GameManager.LoadedGameScene);
-        GameObject winterRoot = Game.sceneRoots[(int)GameManager.GameScene.Winter];
-        Assert.True(winterRoot.activeSelf && !Game.sceneRoots[(int)GameManager.GameScene.Desert].activeSelf);
-        Assert.True(SpawnPoints.Instance.transform.IsChildOf(winterRoot.transform));
-        Assert.True(CameraScript.Instance.Snowstorm.enabled && !CameraScript.Instance.Sandstorm.enabled);
-        Assert.Equal(GameScreens.InGame, Current);
-        Assert.Equal(GameManager.GameStatus.Start, GameManager.gameStatus);
+            Assert.Equal(scene, GameManager.LoadedGameScene);
+            GameObject root = Game.sceneRoots[(int)scene];
+            Assert.Single(Game.sceneRoots, r => r != null && r.activeSelf);
+            Assert.True(root.activeSelf && SpawnPoints.Instance.transform.IsChildOf(root.transform));
+            bool winter = scene == GameManager.GameScene.Winter;
+            Assert.True(CameraScript.Instance.Snowstorm.enabled == winter && CameraScript.Instance.Sandstorm.enabled == !winter);
+            Assert.Equal(GameScreens.InGame, Current);
+            Assert.Equal(GameManager.GameStatus.Start, GameManager.gameStatus);
+        }
 
         Host.Click("InGameScreen.OpenMapScreen");
         Host.Wait(0.2f);

@@ -335,10 +335,22 @@ public class RunWorldTests : GameTest
         Quiet();
         StartRun();
         Crawl();
+        // A Gargantua's rocket flies to the player's car from the side and hits it, not a wheel.
+        EnemyCar launcher = Parked(Enemy.Gargantua, new Vector3(-29.8f, 0, 0));
+        EnemyGearScript rpg = launcher.GetComponentInChildren<EnemyGearScript>();
+        int before = Game.carDamage;
+        Host.Wait(rpg.cooldown + 3.0f);
+        Assert.True(Game.carDamage >= before + rpg.damage);
+
+        Host.StartGame();
+        Quiet();
+        StartRun();
+        Crawl();
         int armed = Array.FindIndex(ItemManager.Instance.enemyCarMesh, p => p != null
             && p.GetComponentsInChildren<EnemyGearScript>(true).Any(g => g.subCategory == EnemyGearScript.SubCategory.SMG));
         Assert.True(armed >= 0);
-        EnemyCar car = Parked((Enemy)armed, new Vector3(0, 0, 15));
+        // Close beside the player, so the gun's shots must clear its own box.
+        EnemyCar car = Parked((Enemy)armed, new Vector3(2.6f, 0, 0));
         EnemyGearScript gun = car.GetComponentInChildren<EnemyGearScript>();
         Host.Wait(gun.cooldown + 1.0f);
         Assert.True(Game.carDamage >= gun.damage);
@@ -349,24 +361,36 @@ public class RunWorldTests : GameTest
         Host.Wait(layer.GetComponentInChildren<EnemyGearScript>().cooldown + 1.0f);
         GameObject mine = GameObject.Find("EnemyMine");
         Assert.True(mine != null);
-        int before = Game.carDamage;
+        before = Game.carDamage;
         Car.transform.position = mine.transform.position;
         Host.Wait(0.1f);
         Assert.True(Game.carDamage > before);
 
-        // A Gargantua's rocket flies to the player's car and hits it.
-        layer.gameObject.SetActive(false);
-        EnemyGearScript rpg = Parked(Enemy.Gargantua, new Vector3(0, 0, 30)).GetComponentInChildren<EnemyGearScript>();
-        before = Game.carDamage;
-        Host.Wait(rpg.cooldown + 3.0f);
-        Assert.True(Game.carDamage >= before + rpg.damage);
+        // Both come in ordinary runs: the Leviathan on the Desert, the Gargantua on Winter.
+        foreach (Enemy boss in new[] { Enemy.Leviathan, Enemy.Gargantua })
+        {
+            Host.StartGame();
+            if (boss == Enemy.Gargantua)
+            {
+                Game.ChangeScene(GameManager.GameScene.Winter);
+                Host.Wait(1.0f);
+            }
+            StartRun();
+            Host.Press(KeyCode.UpArrow);
+            for (int i = 0; i < 90 && !Object.FindObjectsOfType<EnemyCar>().Any(c => c.carId == boss); i++)
+            {
+                Host.Wait(1.0f);
+            }
+            Assert.Contains(Object.FindObjectsOfType<EnemyCar>(), c => c.carId == boss);
+        }
     }
 
     [Fact]
     public void J22_PlayerGearFiresDropsAndBoosts()
     {
         Quiet();
-        // A gun and a launcher: the rocket flies to the car it was aimed at.
+        // A gun and a launcher: the rocket flies to the car it was aimed at, off the car's axis, so
+        // it leaves over a wheel.
         foreach (GearScript.SubCategory sub in new[] { GearScript.SubCategory.SMG, GearScript.SubCategory.RPGLauncher })
         {
             UseGear(g => Is(g, sub));
@@ -374,7 +398,7 @@ public class RunWorldTests : GameTest
             Crawl();
             GearScript gun = GearScript.Instance;
             Assert.Same(Car.transform, gun.transform.parent);
-            EnemyCar car = Parked(Enemy.CommonA, new Vector3(0, 0, -20));
+            EnemyCar car = Parked(Enemy.CommonA, new Vector3(-14, 0, -14));
             Host.Wait(gun.cooldown + 1.5f);
             Assert.True(car.CarDamage >= gun.damage);
         }
