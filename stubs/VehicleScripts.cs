@@ -58,7 +58,8 @@ namespace UnityStandardAssets.Vehicles.Car
                 change = change.normalized * maxChange;
             }
             flat += change;
-            body.velocity = new Vector3(flat.x, velocity.y, flat.z);
+            // Wheels on the ground hold the car there: no gravity lifts it back from a push down.
+            body.velocity = new Vector3(flat.x, WheelsEnabled ? 0f : velocity.y, flat.z);
         }
     }
 
