@@ -14,6 +14,12 @@ public class CameraScript : Singleton<CameraScript>,IPUpdate
         ModalPause.ResumeGame += new Action(this.StopShake);
     }
 
+    protected void OnDestroy()
+    {
+        ModalPause.ResumeGame -= new Action(this.StopShake);
+        GameManager.WillChangeScene -= SetActiveScene;
+    }
+
     public Camera _camera;
     protected MeshRenderer activeEffect;
     public float cameraShakeAmount;
@@ -56,6 +62,7 @@ public class CameraScript : Singleton<CameraScript>,IPUpdate
 
     public void Init()
     {
+        GameManager.WillChangeScene -= SetActiveScene;
         GameManager.WillChangeScene += SetActiveScene;
         this.startDistance = 100f;
         this.distanceSpeed = 100f;
@@ -161,8 +168,6 @@ public class CameraScript : Singleton<CameraScript>,IPUpdate
 
         this.activeEffect.sharedMaterial.color = new Color(1f, 1f, 1f, 1f);
         this.activeEffect.enabled = true;
-        // Re-runs Init, which subscribes SetActiveScene to the scene change event again on every
-        // call.
         this.Init();
     }
 

@@ -394,15 +394,15 @@ public class EnemyCar : MonoBehaviour, IPUpdate
                 ShowParticleSystem(whiteSmokeParticle, false);
                 ShowParticleSystem(blackSmokeParticle, true);
             }
-            // OnDeath fires on every damage call at or above the maximum, even after Explode has
-            // already marked the car dead.
+            // OnDeath fires once, on the damage call that kills the car.
             if (CarDamage >= CarMaxDamage)
             {
                 ShowParticleSystem(blackSmokeParticle, false);
                 CarStop();
+                bool wasDead = IsDead;
                 Explode();
 
-                if (OnDeath != null)
+                if (OnDeath != null && !wasDead)
                 {
                     OnDeath();
                 }
@@ -570,9 +570,12 @@ public class EnemyCar : MonoBehaviour, IPUpdate
 
     public IEnumerator ReduceAdherence(float seconds)
     {
-        // The saved drag is stored on the instance; overlapping calls would save the zero drag set
-        // by the earlier call and restore that.
-        oldAngularDrag = Rigidbody.angularDrag;
+        // The saved drag is stored on the instance; an overlapping call keeps the drag saved by the
+        // earlier one instead of the zero it set.
+        if (Rigidbody.angularDrag != 0.0f)
+        {
+            oldAngularDrag = Rigidbody.angularDrag;
+        }
         Rigidbody.angularDrag = 0.0f;
         yield return new WaitForSeconds(seconds);
         Rigidbody.angularDrag = oldAngularDrag;
@@ -771,11 +774,11 @@ public class EnemyCar : MonoBehaviour, IPUpdate
 
     public void RequestTeleport(bool forceTeleport = false)
     {
-        // A request starts a five-second cooldown; forced requests ignore the cooldown but still
-        // restart it.
+        // A request starts a MinTeleportRequestTime cooldown; forced requests ignore the cooldown
+        // but still restart it.
         if ((teleportTimer <= 0.0f) || forceTeleport)
         {
-            teleportTimer = 5.0f;
+            teleportTimer = MinTeleportRequestTime;
             Singleton<EnemyManager>.Instance.RequestTeleport(this);
         }
     }

@@ -184,6 +184,7 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
         {
             case FireSequence.Search:
                 cooldownTimer += Time.deltaTime;
+                HideSecondParticle();
                 switch (subCategory)
                 {
                     case SubCategory.RPGLauncher: break;
@@ -194,6 +195,8 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
                 break;
 
             case FireSequence.Firing:
+
+                HideSecondParticle();
 
                 // Mines drop once and switch to Cooling, but the rest of this Firing branch still
                 // runs for the same frame.
@@ -234,10 +237,9 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
                             spreadAngle = Quaternion.AngleAxis(shotPos, Vector3.up);
                             _dir = spreadAngle * raycastDir;
 
-                            // The direction is scaled but Raycast takes no length here, so the ray
-                            // is unbounded; the hit is counted only when it strikes a collider
-                            // tagged Player.
-                            if (Physics.Raycast(castFrom, _dir * _distance, out hit))
+                            // The ray reaches as far as the weapon's range; the hit is counted only
+                            // when it strikes a collider tagged Player.
+                            if (Physics.Raycast(castFrom, _dir, out hit, _distance))
                             {
                                 GameObject newTarget;
                                 if (hit.collider.gameObject.CompareTag("Player"))

@@ -26,6 +26,11 @@ public class EnemyTriggerSpawner : MonoBehaviour
         EnemyManager.WillResetEnemies += OnWillResetEnemies;
     }
 
+    protected void OnDestroy()
+    {
+        EnemyManager.WillResetEnemies -= OnWillResetEnemies;
+    }
+
     protected void OnWillResetEnemies()
     {
         spawned = false;

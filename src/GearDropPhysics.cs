@@ -48,7 +48,7 @@ public class GearDropPhysics : MonoBehaviour, IPUpdate
             if (EnemyCar.GetCar(go, out enemyCar))
             {
                 enemyCar.AddDamage(damage, true);
-                enemyCar.Rigidbody.AddExplosionForce(600, collision.transform.position, 100, 0, ForceMode.Impulse);
+                enemyCar.Rigidbody.AddExplosionForce(600, transform.position, 100, 0, ForceMode.Impulse);
 
                 Detonated();
                 Explode();

@@ -75,7 +75,7 @@ public class GearMoveTowardsPlayer : MonoBehaviour, IPUpdate
                 GameManager.Instance.carDamage += damage;
 
             }
-            collider.attachedRigidbody.AddExplosionForce(30000, Vector3.zero, 100, 0, ForceMode.Impulse);
+            collider.attachedRigidbody.AddExplosionForce(30000, transform.position, 100, 0, ForceMode.Impulse);
             ParticleManager.Instance.NewParticle(ParticleManager.Type.CarExplosion, transform.position);
             // Parenting to the hit object keeps the shrinking remnant attached to it.
             gameObject.transform.SetParent(collider.transform);

@@ -522,7 +522,7 @@ public class GearScript : MonoBehaviour, IPUpdate
                                 {
                                     // The hit point becomes the beam end. Only cars on the enemy
                                     // layer take damage, and the sniper also stops its target.
-                                    if (Physics.Raycast(castFrom, _dir * _distance, out hit))
+                                    if (Physics.Raycast(castFrom, _dir, out hit, _distance))
                                     {
                                         GameObject go = null;
                                         GameObject hitCarObject = hit.collider.gameObject;
@@ -781,7 +781,7 @@ public class GearScript : MonoBehaviour, IPUpdate
                             if(!penetrate)
                             secondLineRenderer.SetPosition(1, lastFireDestination);
                             else
-                                secondLineRenderer.SetPosition(1, _dir * _distance);
+                                secondLineRenderer.SetPosition(1, car.transform.position + _dir.normalized * _distance);
                             break;
                         case SubCategory.Laser:
                             lineRenderer.SetPosition(0, car.transform.position);
@@ -892,7 +892,7 @@ public class GearScript : MonoBehaviour, IPUpdate
                             HideParticle();
                             cooldownTimer += Time.deltaTime;
 
-                            if (cooldownTimer - 1f > cooldown)
+                            if (cooldownTimer + 1f > cooldown)
                             {
                                 ShowParticle();
                             }

@@ -493,7 +493,7 @@ public class InGameScreen : GameScreen, IPUpdate
 
 	public void PUpdate()
 	{
-		if(GameManager.gameStatus == GameManager.GameStatus.None)
+		if(GameManager.gameStatus == GameManager.GameStatus.None || GameManager.gameStatus == GameManager.GameStatus.Start)
 		{
 			// Also use the arrow keys to start the game
 			if(Input.GetKey(KeyCode.UpArrow) || Input.GetKey(KeyCode.DownArrow) || Input.GetKey(KeyCode.LeftArrow) || Input.GetKey(KeyCode.RightArrow))

@@ -237,11 +237,11 @@ public class ModalPause : ModalScreen
 
                 PlayerPrefs.SetInt("WatchedVideoForMissions", 1);
 
+                var status = MissionManagerV2.Instance.GetMissionStatus(missionToSkip);
+
                 SkipMission();
 
                 modalSkip.SetActive(false);
-
-                var status = MissionManagerV2.Instance.GetMissionStatus(missionToSkip);
 
                 string eventName = "MissionSkipped";
 

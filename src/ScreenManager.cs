@@ -121,6 +121,11 @@ public class ScreenManager : Singleton<ScreenManager>
 
         if (currentOverlay == null || currentOverlay.screenType != overlay)
         {
+            if (currentOverlay != null)
+            {
+                currentOverlay.LeaveScreen();
+                DestroyOverlay();
+            }
             var prefab = Resources.Load<GameObject>("OverlayScreens/" + overlay);
             var screen = Instantiate(prefab);
             var rect = screen.GetComponent<RectTransform>();
@@ -138,6 +143,10 @@ public class ScreenManager : Singleton<ScreenManager>
         var screen = Instantiate(prefab);
         var rect = screen.GetComponent<RectTransform>();
         rect.SetParent(this.modal.transform, false);
+        if (currentModal != null)
+        {
+            Destroy(currentModal.gameObject);
+        }
         currentModal = screen.GetComponent<ModalScreen>();
         currentModal.SetObjectData(data);
         currentModal.EnterScreen();
@@ -167,6 +176,10 @@ public class ScreenManager : Singleton<ScreenManager>
         var screen = Instantiate(prefab);
         var rect = screen.GetComponent<RectTransform>();
         rect.SetParent(this.modal.transform, false);
+        if (currentModal != null)
+        {
+            Destroy(currentModal.gameObject);
+        }
         currentModal = screen.GetComponent<ModalScreen>();
         currentModal.SetObjectData(data);
 		currentModal.OnOk = onOk;
@@ -181,6 +194,10 @@ public class ScreenManager : Singleton<ScreenManager>
         var screen = Instantiate(prefab);
         var rect = screen.GetComponent<RectTransform>();
         rect.SetParent(modal.transform, false);
+        if (currentModal != null)
+        {
+            Destroy(currentModal.gameObject);
+        }
         currentModal = screen.GetComponent<TModal>();
         
         currentModal.EnterScreen();

@@ -23,9 +23,8 @@ public class SpawnPoints : MonoBehaviour
     public static Vector3 GetRandomSpawnPosition()
     {
         var instance = Instance;
-        if (instance != null && instance.Transforms != null)
+        if (instance != null && instance.Transforms != null && instance.Transforms.Length > 0)
         {
-            // An empty array makes Random.Range(0, 0) return 0 and the index throws.
             return instance.Transforms[Random.Range(0, instance.Transforms.Length)].position;
         }
         // Falls back to the world origin when no spawn points exist.

@@ -61,6 +61,7 @@ public class WheelTrailRenderer : MonoBehaviour
 
     /// <summary>
     /// Adds at most one quad per physics step, and only if a trigger contact was seen in that step.
+    /// Between steps in contact the previous pose is kept, so the next quad joins this one.
     /// </summary>
     protected void Update()
     {
@@ -69,6 +70,10 @@ public class WheelTrailRenderer : MonoBehaviour
             step = false;
             AddStep();
             UpdateMesh();
+        }
+        else if (colliding)
+        {
+            return;
         }
         prevPos = transform.position;
         prevRight = transform.right;

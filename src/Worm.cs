@@ -298,13 +298,12 @@ public class Worm : MonoBehaviour, IPUpdate, IPFixedUpdate
     protected void PrepareAttack()
     {
         statusTimer -= Time.fixedDeltaTime;
+        // The trail fades from full volume to silence over PrepareAttackTime.
+        TrailClip.volume = statusTimer / PrepareAttackTime;
         if (statusTimer <= 0)
         {
             SetStatus(Status.BeginAttacking);
         }
-
-        // The trail fades from full volume to silence over PrepareAttackTime.
-        TrailClip.volume = statusTimer / PrepareAttackTime;
     }
 
     protected void Attack()

@@ -110,6 +110,13 @@ public class CoreScreensTests : GameTest
         Host.Release(KeyCode.Escape);
         Assert.True(pause == null);
         Assert.Equal(1f, Time.timeScale);
+
+        // A modal opened over another takes its place: the first one is removed.
+        Screens.OpenModal(ModalScreen.ModalScreens.ModalShare, null);
+        share = (ModalShare)Screens.currentModal;
+        Screens.OpenModal(ModalScreen.ModalScreens.ModalPause, string.Empty);
+        Host.Wait(0.1f);
+        Assert.True(share == null);
     }
 
     [Fact]

@@ -45,7 +45,7 @@ public class RulesTests : GameTest
         car.AddDamage(1);
         Assert.True(car.IsDead);
         Assert.False(Emitting(car, ParticleManager.Type.CarBlackSmoke));
-        Assert.Equal(2, deaths);
+        Assert.Equal(1, deaths);
         Assert.Equal(score + 55, Game.playerScore);
 
         EnemyCar shielded = Spawn(Enemy.CommonA, new Vector3(30, 0, 0));

@@ -268,6 +268,21 @@ public class RunWorldTests : GameTest
         Assert.Equal(1, destroyed);
         Assert.Equal(score + 55, Game.playerScore);
         Assert.Same(Game.explodedMaterial, car.Renderer.sharedMaterial);
+
+        // A second freeze holds like the first; two slips in a row leave the grip as it was.
+        EnemyCar other = Parked(Enemy.CommonA, new Vector3(20, 0, 0));
+        Host.Wait(0.1f);
+        float drag = other.Rigidbody.angularDrag;
+        other.CarStop();
+        other.ChangeDir(1.0f, true);
+        Host.Wait(1.2f);
+        Assert.Equal(RigidbodyConstraints.None, other.Rigidbody.constraints);
+        other.CarStop();
+        other.ChangeDir(1.0f, true);
+        Host.Wait(0.5f);
+        Assert.NotEqual(RigidbodyConstraints.None, other.Rigidbody.constraints);
+        Host.Wait(2.0f);
+        Assert.Equal(drag, other.Rigidbody.angularDrag);
     }
 
     [Fact]
@@ -389,8 +404,8 @@ public class RunWorldTests : GameTest
     public void J22_PlayerGearFiresDropsAndBoosts()
     {
         Quiet();
-        // A gun and a launcher: the rocket flies to the car it was aimed at, off the car's axis, so
-        // it leaves over a wheel.
+        // A gun and a launcher, far from the world's origin: the rocket flies to the car it was
+        // aimed at, off the car's axis, so it leaves over a wheel, and its blast pushes the car on.
         foreach (GearScript.SubCategory sub in new[] { GearScript.SubCategory.SMG, GearScript.SubCategory.RPGLauncher })
         {
             UseGear(g => Is(g, sub));
@@ -398,9 +413,11 @@ public class RunWorldTests : GameTest
             Crawl();
             GearScript gun = GearScript.Instance;
             Assert.Same(Car.transform, gun.transform.parent);
+            Car.transform.position += new Vector3(200, 0, 0);
             EnemyCar car = Parked(Enemy.CommonA, new Vector3(-14, 0, -14));
             Host.Wait(gun.cooldown + 1.5f);
             Assert.True(car.CarDamage >= gun.damage);
+            Assert.True(sub == GearScript.SubCategory.SMG || Dist(car, Car) > 25.0f);
         }
 
         UseGear(g => Is(g, GearScript.SubCategory.Smoke));
@@ -415,6 +432,10 @@ public class RunWorldTests : GameTest
         Assert.Equal(GameParams.nitroSpeedMultiplier, Car.CarController.MaxSpeedMultiplier);
         Host.Wait(3.0f);
         Assert.Equal(1.0f, Car.CarController.MaxSpeedMultiplier);
+
+        // A Gear wakes on the socket it names.
+        GameObject stunner = Object.Instantiate(Game.gearPrefabs.First(g => g != null && g.GetComponent<StunnerGear>() != null));
+        Assert.Same(Car.sockets[(int)CarScript.Sockets.Top], stunner.transform.parent);
     }
 
     [Fact]
