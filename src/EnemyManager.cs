@@ -137,6 +137,11 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate
         DefaultPUpdate.RemoveConstantPUpdate(this);
     }
 
+    protected void OnDestroy()
+    {
+        ReloadScreen.OnLevelReload -= ClearSpawnRequests;
+    }
+
     public void PUpdate()
     {
         if (GameManager.gameStatus != GameManager.GameStatus.During)
