@@ -95,7 +95,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
 
     public static event CarDestroyedHandler CarDestroyed;
 
-    public delegate void CarApproachHandler(EnemyManager.Enemy car, float sqrtDistance);
+    public delegate void CarApproachHandler(EnemyManager.Enemy car, float sqrDistance);
 
     public static event CarApproachHandler EnemyTypeApproached;
 
@@ -176,8 +176,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
 
             if (EnemyTypeApproached != null)
             {
-                // Listeners receive the squared distance to the player, not the true distance,
-                // despite the parameter name.
+                // Listeners receive the squared distance to the player.
                 EnemyTypeApproached(carId, (transform.position - CarScript.Instance.transform.position).sqrMagnitude);
             }
         }
@@ -366,7 +365,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
     /// Sets the absolute damage value; the difference from the previous value is what OnCarDamaged
     /// reports. Ignored entirely while invulnerable.
     /// </summary>
-    public void SetDamage(int damage, bool frieldyFire)
+    public void SetDamage(int damage, bool friendlyFire)
     {
         if (Invulnerabile)
         {
@@ -409,14 +408,14 @@ public class EnemyCar : MonoBehaviour, IPUpdate
             }
             if (OnCarDamaged != null)
             {
-                OnCarDamaged(frieldyFire, damageDiff);
+                OnCarDamaged(friendlyFire, damageDiff);
             }
         }
     }
 
-    public void AddDamage(int damage, bool frieldyFire = false)
+    public void AddDamage(int damage, bool friendlyFire = false)
     {
-        SetDamage(CarDamage + damage, frieldyFire);
+        SetDamage(CarDamage + damage, friendlyFire);
     }
 
     public void ShowParticleSystem(ParticleSystem ps, bool show)

@@ -70,7 +70,7 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
 
     private float enemyCarMass;
     private EnemyCar _targetEnemyScript;
-    private GameObject obj;
+    private GameObject mine;
 
     public enum GearDamageType
     {
@@ -443,12 +443,12 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
             case SubCategory.Mines:
                 if (particle != null)
                 {
-                    obj = Instantiate(particle, transform.position, Quaternion.identity);
+                    mine = Instantiate(particle, transform.position, Quaternion.identity);
 
-                    if (obj != null)
+                    if (mine != null)
                     {
-                        obj.name = "EnemyMine";
-                        obj.SetActive(true);
+                        mine.name = "EnemyMine";
+                        mine.SetActive(true);
 
                         SfxManager.Instance.PlaySFXAt(SfxManager.Type.Mines, 0.25f, Vector3.zero, true, false);
                     }

@@ -100,7 +100,7 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate
     public Dictionary<int, List<GameObject>> enemyPoolObj = new Dictionary<int, List<GameObject>>();
 
 
-    private Queue<EnemyCar>[] enemyCarsPool2 = new Queue<EnemyCar>[(int)Enemy.SIZE];
+    private Queue<EnemyCar>[] enemyCarsPool = new Queue<EnemyCar>[(int)Enemy.SIZE];
     private List<EnemyCar> activeEnemyCars = new List<EnemyCar>();
 
     private Vector3 adjustment = new Vector3(0, 0.1f, 0);
@@ -177,7 +177,7 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate
         // out or facing a random direction.
         float spawnDistance = 85f;
         float angleRange = 45f;
-        Transform playerOutOfSightTransform = CarScript.Instance.transform;
+        Transform lookAt = CarScript.Instance.transform;
 
         switch (id)
         {
@@ -189,13 +189,13 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate
                 break;
             case Enemy.GiftCar:
                 spawnDistance = 100f;
-                playerOutOfSightTransform = null;
+                lookAt = null;
                 break;
             case Enemy.CommonA:
             case Enemy.CommonB:
                 spawnDistance = 100f;
                 angleRange = 90f;
-                playerOutOfSightTransform = null;
+                lookAt = null;
                 break;
         }
 
@@ -216,7 +216,7 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate
         }
         Ray spawnRay = new Ray(playerTransform.position, spawnDirection);
 
-        if (WalkablePointToSpawn(spawnRay.GetPoint(spawnDistance), playerOutOfSightTransform, out Vector3 result, out Quaternion rotation))
+        if (WalkablePointToSpawn(spawnRay.GetPoint(spawnDistance), lookAt, out Vector3 result, out Quaternion rotation))
         {
             // Only Gargantua and Leviathan also need 20 units clear of the undestructable layer.
             if ((id != Enemy.Gargantua && id != Enemy.Leviathan) || !Physics.CheckSphere(result, minDistanceFromOtherCars, GameLayers.UndestructableLayer.Mask))
@@ -231,11 +231,11 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate
 
     private void InitializePool()
     {
-        for (int i = 0; i < enemyCarsPool2.Length; i++)
+        for (int i = 0; i < enemyCarsPool.Length; i++)
         {
             // enemiesToInstantiate must have at least one entry per Enemy value up to SIZE, or
             // this indexing throws.
-            enemyCarsPool2[i] = new Queue<EnemyCar>(enemiesToInstantiate[i]);
+            enemyCarsPool[i] = new Queue<EnemyCar>(enemiesToInstantiate[i]);
             for (int j = 0; j < enemiesToInstantiate[i]; j++)
             {
                 AddNewEnemyCar((Enemy)i);
@@ -256,24 +256,24 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate
 
     private void AddNewEnemyCar(Enemy id)
     {
-        GameObject carPrefab = Instantiate(Singleton<ItemManager>.Instance.enemyCarMesh[(int)id],
+        GameObject carObject = Instantiate(Singleton<ItemManager>.Instance.enemyCarMesh[(int)id],
             Vector3.zero,
             Quaternion.identity) as GameObject;
         // The instance is parented under the shared pool root and kept inactive until spawned.
-        if (carPrefab != null)
+        if (carObject != null)
         {
-            carPrefab.transform.parent = enemyPool;
-            carPrefab.SetActive(false);
-            EnemyCar car = carPrefab.GetComponent<EnemyCar>();
+            carObject.transform.parent = enemyPool;
+            carObject.SetActive(false);
+            EnemyCar car = carObject.GetComponent<EnemyCar>();
             car.carId = id;
-            enemyCarsPool2[(int)id].Enqueue(car);
+            enemyCarsPool[(int)id].Enqueue(car);
         }
     }
 
     public void RecycleCar(EnemyCar car)
     {
         car.gameObject.SetActive(false);
-        enemyCarsPool2[(int)car.carId].Enqueue(car);
+        enemyCarsPool[(int)car.carId].Enqueue(car);
         activeEnemyCars.Remove(car);
     }
 
@@ -282,9 +282,9 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate
         return CarScript.Instance.sockets[possibleSockets[UnityEngine.Random.Range(0, possibleSockets.Length)]];
     }
 
-    public void SpawnEnemy(Enemy name)
+    public void SpawnEnemy(Enemy id)
     {
-        spawnRequests.Add(SpawnRequest.GetRequest(waitTimeForTeleportTry, name));
+        spawnRequests.Add(SpawnRequest.GetRequest(waitTimeForTeleportTry, id));
     }
 
     /// <summary>
@@ -388,12 +388,12 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate
         EnemyCar car;
         int i = (int)id;
         // An empty pool grows by one, so spawning never fails for lack of a free car.
-        if (enemyCarsPool2[i].Count == 0)
+        if (enemyCarsPool[i].Count == 0)
         {
             AddNewEnemyCar(id);
         }
 
-        car = enemyCarsPool2[i].Dequeue();
+        car = enemyCarsPool[i].Dequeue();
         activeEnemyCars.Add(car);
 
         car.CarAIControl.SetTarget(GetRandomSocket());

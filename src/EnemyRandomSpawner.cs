@@ -75,8 +75,8 @@ public class EnemyRandomSpawner : MonoBehaviour, IPUpdate
                 // uneven frames.
                 timer -= SpawnAttemptTime;
 
-                float WRdown = UnityEngine.Random.Range(0f, 100f);
-                if (WRdown < percentage)
+                float roll = UnityEngine.Random.Range(0f, 100f);
+                if (roll < percentage)
                 {
                     spawned = true;
                     for (int i = 0; i < Enemies.Count; i++)

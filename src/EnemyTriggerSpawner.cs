@@ -19,7 +19,7 @@ public class EnemyTriggerSpawner : MonoBehaviour
     /// Static, so with SpawnOnce a single trigger of any spawner blocks all SpawnOnce spawners
     /// until the enemies reset.
     /// </summary>
-    private static bool shaderSpawned;
+    private static bool sharedSpawned;
 
     protected void Awake()
     {
@@ -34,17 +34,17 @@ public class EnemyTriggerSpawner : MonoBehaviour
     protected void OnWillResetEnemies()
     {
         spawned = false;
-        shaderSpawned = false;
+        sharedSpawned = false;
     }
 
     protected void OnTriggerEnter(Collider collider)
     {
-        bool resultOfSpawnReason = SpawnOnce ? !shaderSpawned : !spawned;
+        bool canSpawn = SpawnOnce ? !sharedSpawned : !spawned;
 
-        if (resultOfSpawnReason && GameManager.gameStatus == GameManager.GameStatus.During)
+        if (canSpawn && GameManager.gameStatus == GameManager.GameStatus.During)
         {
             spawned = true;
-            shaderSpawned = true;
+            sharedSpawned = true;
 
             for (int i = 0; i < Enemies.Count; i++)
             {

@@ -9,13 +9,12 @@ public class FontFixes : MonoBehaviour
     public float russianFontHeightFix;
     public float chineseFontHeightFix;
 
-    private Vector2 originalSize;
+    private Vector2 originalPosition;
     
     void Awake()
     {
-        // Holds the starting anchored position despite the name; the offset is applied once from
-        // this base.
-        originalSize = textRect.anchoredPosition;
+        // The offset is applied once from the starting anchored position.
+        originalPosition = textRect.anchoredPosition;
     }
 
 	void Start () 
@@ -27,13 +26,13 @@ public class FontFixes : MonoBehaviour
     {
         switch (LocalizationManager.CurrentLanguageCode)
         {
-            case "ru": textRect.anchoredPosition = originalSize + new Vector2(0f, russianFontHeightFix); break;
-            case "zh": textRect.anchoredPosition = originalSize + new Vector2(0f, chineseFontHeightFix);
+            case "ru": textRect.anchoredPosition = originalPosition + new Vector2(0f, russianFontHeightFix); break;
+            case "zh": textRect.anchoredPosition = originalPosition + new Vector2(0f, chineseFontHeightFix);
                 break;
             // Japanese shares the Chinese offset.
-            case "ja": textRect.anchoredPosition = originalSize + new Vector2(0f, chineseFontHeightFix);
+            case "ja": textRect.anchoredPosition = originalPosition + new Vector2(0f, chineseFontHeightFix);
                 break;
-            default: textRect.anchoredPosition = originalSize + new Vector2(0f, europeanFontHeightFix); break;
+            default: textRect.anchoredPosition = originalPosition + new Vector2(0f, europeanFontHeightFix); break;
         }
     }
 }

@@ -17,7 +17,7 @@ public class FreeGiftScreen : GameScreen
     public AudioSource oilTankPointsSfx;
     public AudioSource oilTankCompleteSfx;
 
-    private float someProperty;
+    private float shownCash;
     private int giftedCash;
     private int playerCash;
 
@@ -49,7 +49,7 @@ public class FreeGiftScreen : GameScreen
 
     System.Collections.IEnumerator OilDropAnimation()
     {
-        DOTween.To(x => someProperty = x, playerCash, (playerCash + giftedCash), 1.4f).OnComplete(delegate {
+        DOTween.To(x => shownCash = x, playerCash, (playerCash + giftedCash), 1.4f).OnComplete(delegate {
             cashTxt.text = (playerCash + giftedCash).ToString(); } );
         oilTankPointsSfx.Play();
 
@@ -57,7 +57,7 @@ public class FreeGiftScreen : GameScreen
         {
             float waitTime = Random.Range(0.1f, 0.3f);
             float xPos = Random.Range(-20.0f, -30.0f);
-            cashTxt.text = Mathf.RoundToInt(someProperty).ToString();
+            cashTxt.text = Mathf.RoundToInt(shownCash).ToString();
             var drop = (GameObject)Instantiate(oilDrop, Vector3.zero, Quaternion.identity);
             drop.GetComponent<RectTransform>().SetParent(freeGiftPanel, false);
             drop.GetComponent<RectTransform>().anchoredPosition = new Vector2(xPos, 55.0f);

@@ -80,17 +80,17 @@ public class GearMoveTowardsPlayer : MonoBehaviour, IPUpdate
             // Parenting to the hit object keeps the shrinking remnant attached to it.
             gameObject.transform.SetParent(collider.transform);
 
-            BulletTouchedPlayer();
+            BulletHit();
         }
         else if((layer != GameLayers.EnemyCarsLayer.Value) && (layer != GameLayers.CarsLayer.Value))
         {
             ParticleManager.Instance.NewParticle(ParticleManager.Type.CarExplosion, transform.position);
             SfxManager.Instance.PlaySFXAt(SfxManager.Type.Explosion, 0.5f, transform.position);
-            BulletTouchedPlayer();
+            BulletHit();
         }
     }
 
-    private void BulletTouchedPlayer()
+    private void BulletHit()
     {
         // Removing the collider stops any further trigger hits.
         Destroy(GetComponent<BoxCollider>());

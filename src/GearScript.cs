@@ -915,7 +915,7 @@ public class GearScript : MonoBehaviour, IPUpdate
     void DropGear()
     {
         GameObject myDrop;
-        GameObject myDropL;
+        GameObject myDropR;
         GearDrop myDropScript;
         switch (subCategory)
         {
@@ -958,17 +958,17 @@ public class GearScript : MonoBehaviour, IPUpdate
                 // the gear's rotation. They are thrown outward at 10 units per second.
                 myDrop = (GameObject)Instantiate(particle, sideSocketL +
                     transform.rotation * adjustmentL, Quaternion.identity);
-                myDropL = (GameObject)Instantiate(particle, sideSocketR +
+                myDropR = (GameObject)Instantiate(particle, sideSocketR +
                     transform.rotation * adjustmentR, Quaternion.identity);
 
                 myDrop.GetComponent<Rigidbody>().velocity = -transform.right * 10f;
-                myDropL.GetComponent<Rigidbody>().velocity = transform.right * 10f;
+                myDropR.GetComponent<Rigidbody>().velocity = transform.right * 10f;
                 myDrop.GetComponent<GearDropPhysics>().damage = damage;
                 myDrop.GetComponent<GearDropPhysics>().persistence = persistence;
-                myDropL.GetComponent<GearDropPhysics>().damage = damage;
-                myDropL.GetComponent<GearDropPhysics>().persistence = persistence;
+                myDropR.GetComponent<GearDropPhysics>().damage = damage;
+                myDropR.GetComponent<GearDropPhysics>().persistence = persistence;
                 myDrop.SetActive(true);
-                myDropL.SetActive(true);
+                myDropR.SetActive(true);
                 SfxManager.Instance.PlaySFXAt(SfxManager.Type.Nitroglycerin, 0.8f, Vector3.zero, true, true);
                 break;
             default:

@@ -50,14 +50,14 @@ public class MapScreen : GameScreen
 	}
 
 	public List<MapData> Maps = new List<MapData>();
-	private Dictionary<GameManager.GameScene, MapData> sceneToName = new Dictionary<GameManager.GameScene, MapData>();
+	private Dictionary<GameManager.GameScene, MapData> sceneToData = new Dictionary<GameManager.GameScene, MapData>();
 
 	protected void Awake()
 	{
 		foreach(MapData m in Maps)
 		{
 			// Dictionary.Add throws if two entries share a scene.
-			sceneToName.Add(m.Scene, m);
+			sceneToData.Add(m.Scene, m);
 		}
 	}
 
@@ -74,7 +74,7 @@ public class MapScreen : GameScreen
 		currentIndex = (int)Mathf.Clamp(pos / diff, 0.0f, count - 1);
 
 		MapData m;
-		if(sceneToName.TryGetValue(indexToScene[currentIndex], out m))
+		if(sceneToData.TryGetValue(indexToScene[currentIndex], out m))
 		{
 			MapName.text = m.Name;
 			MapDescription.text = m.Description;

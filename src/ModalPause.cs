@@ -106,7 +106,7 @@ public class ModalPause : ModalScreen
         for (int i = 0; i < 3; i++)
         {
             var status = MissionManagerV2.Instance.GetMissionStatus(i);
-            missions[i].Initalize(ScrollRects[i]);
+            missions[i].Initialize(ScrollRects[i]);
             missionsText[i].text = status.Text.ToUpper() + "   ";
             missionsCounter[i].text = status.CurrentAmount + "/" + status.TargetAmount;
             missionsPrize[i].text = status.Mission.Prize.ToString();
@@ -300,7 +300,7 @@ public class ModalPause : ModalScreen
         SetupModal();
     }
 
-    protected virtual void SetupModal(bool setupIsOKCancelBut2tons = true)
+    protected virtual void SetupModal(bool setupIsOKCancelButtons = true)
     {
     }
 
@@ -332,19 +332,19 @@ public class ModalPause : ModalScreen
 
     protected void Update()
     {
-        int MissionsFinished = 0;
+        int missionsFinished = 0;
 
         for (int i = 0; i < 3; i++)
         {
             if (missions[i].End)
             {
-                MissionsFinished++;
+                missionsFinished++;
             }
 
             missions[i].Update(Time.unscaledDeltaTime);
         }
 
-        if (MissionsFinished == 3)
+        if (missionsFinished == 3)
         {
             for (int i = 0; i < 3; i++)
             {

@@ -17,7 +17,7 @@ public abstract class ModalScreen : MonoBehaviour
 
     [HideInInspector] public ModalScreens screenType;
 
-    public Action OnModalDisminss;
+    public Action OnModalDismiss;
     public Action OnOk;
     public Action OnCancel;
 
@@ -47,8 +47,8 @@ public abstract class ModalScreen : MonoBehaviour
     protected void OnDestroy()
     {
         // The modal has gone away.
-        Action dismissed = OnModalDisminss;
-        OnModalDisminss = null;
+        Action dismissed = OnModalDismiss;
+        OnModalDismiss = null;
 
         if (dismissed != null)
         {

@@ -70,7 +70,7 @@ public class ModalShare : ModalScreen
         SetupModal();
     }
 
-    protected virtual void SetupModal(bool setupIsOKCancelBut2tons = true)
+    protected virtual void SetupModal(bool setupIsOKCancelButtons = true)
     {
     }
 

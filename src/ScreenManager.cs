@@ -165,7 +165,7 @@ public class ScreenManager : Singleton<ScreenManager>
         }
         currentModal = screen.GetComponent<ModalScreen>();
         currentModal.SetObjectData(data);
-        currentModal.OnModalDisminss = onDismiss;
+        currentModal.OnModalDismiss = onDismiss;
         currentModal.EnterScreen();
 
     }

@@ -13,7 +13,7 @@ public class TextScroller
     /// </summary>
     public bool End { get; private set; }
 
-    public void Initalize(ScrollRect scrollRect)
+    public void Initialize(ScrollRect scrollRect)
     {
         this.scrollRect = scrollRect;
         Reset();

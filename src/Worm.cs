@@ -256,25 +256,25 @@ public class Worm : MonoBehaviour, IPUpdate, IPFixedUpdate
             return;
         }
 
-        Vector3 localDestination = Agent.desiredVelocity;
+        Vector3 desiredVelocity = Agent.desiredVelocity;
         float distToDestination = (transform.position - Agent.destination).magnitude;
         // Blends from the car's velocity to the agent's: a distance of 3 or less gives 0 (match
         // the car), 6 gives 0.5, and 9 or more gives 1.
         float slowifier = (distToDestination - 3) / 6;
         slowifier = Mathf.Clamp01(slowifier);
-        localDestination = Vector3.Lerp(target.velocity, localDestination, slowifier);
-        localDestination.y = 0;
+        desiredVelocity = Vector3.Lerp(target.velocity, desiredVelocity, slowifier);
+        desiredVelocity.y = 0;
 
         // Keeps a minimum horizontal speed of 5. A zero vector stays zero, because its normalized
         // form is zero.
-        if (localDestination.magnitude < 5f)
+        if (desiredVelocity.magnitude < 5f)
         {
-            localDestination = localDestination.normalized * 5f;
+            desiredVelocity = desiredVelocity.normalized * 5f;
         }
 
         Vector3 localVel = Rigidbody.velocity;
         localVel.y = 0;
-        Vector3 deltaVelocity = localDestination - localVel;
+        Vector3 deltaVelocity = desiredVelocity - localVel;
         // This is the force that would reach the wanted velocity in one step, capped at Force. For
         // example, mass 2, change 1 and step 0.02 give 100, which is cut to 10.
         Vector3 locForce = Rigidbody.mass * deltaVelocity / Time.fixedDeltaTime;
