@@ -1,22 +1,18 @@
 using DG.Tweening;
-using System;
 using UnityEngine;
 
 public class CameraScript : Singleton<CameraScript>,IPUpdate
 {
-    public CameraScript()
-    {
-    }
     protected void Awake()
     {
         _instance = this;
         // Clears shake on resume so play never starts mid-shake.
-        ModalPause.ResumeGame += new Action(this.StopShake);
+        ModalPause.ResumeGame += StopShake;
     }
 
     protected void OnDestroy()
     {
-        ModalPause.ResumeGame -= new Action(this.StopShake);
+        ModalPause.ResumeGame -= StopShake;
         GameManager.WillChangeScene -= SetActiveScene;
     }
 
@@ -47,7 +43,7 @@ public class CameraScript : Singleton<CameraScript>,IPUpdate
 
     protected void Start()
     {
-        this.Init();
+        Init();
     }
 
     protected void OnEnable()
@@ -64,17 +60,17 @@ public class CameraScript : Singleton<CameraScript>,IPUpdate
     {
         GameManager.WillChangeScene -= SetActiveScene;
         GameManager.WillChangeScene += SetActiveScene;
-        this.startDistance = 100f;
-        this.distanceSpeed = 100f;
-        this.adjustment = new Vector3(this.startDistance / 1.5f, this.startDistance, -this.startDistance / 1.5f);
+        startDistance = 100f;
+        distanceSpeed = 100f;
+        adjustment = new Vector3(startDistance / 1.5f, startDistance, -startDistance / 1.5f);
         if (CarScript.Instance == null)
         {
             return;
         }
-        this.car = CarScript.Instance.gameObject;
-        this.carRigidbody = CarScript.Instance.Rigidbody;
-        this._camera.transform.position = (this.car.transform.position + this.adjustment);
-        base.transform.LookAt(this.car.transform.position);
+        car = CarScript.Instance.gameObject;
+        carRigidbody = CarScript.Instance.Rigidbody;
+        _camera.transform.position = car.transform.position + adjustment;
+        transform.LookAt(car.transform.position);
     }
     public void PUpdate()
     {
@@ -82,43 +78,43 @@ public class CameraScript : Singleton<CameraScript>,IPUpdate
         {
             return;
         }
-        this.car = CarScript.Instance.gameObject;
+        car = CarScript.Instance.gameObject;
         if (GameManager.gameStatus == GameManager.GameStatus.Showoff)
         {
             // Remembers the offset relative to the car, not the world position, so the blend start
             // still tracks the car as it moves.
-            this.lerpTimer = 0f;
-            base.transform.RotateAround(this.car.transform.position, -Vector3.up, 2f * Time.deltaTime);
-            this.lastStartPosition = (base.transform.position - this.car.transform.position);
-            this.lastStartRotation = base.transform.rotation;
+            lerpTimer = 0f;
+            transform.RotateAround(car.transform.position, -Vector3.up, 2f * Time.deltaTime);
+            lastStartPosition = transform.position - car.transform.position;
+            lastStartRotation = transform.rotation;
         }
         else
         {
-            Quaternion rotation = base.transform.rotation;
-            Vector3 position = base.transform.position;
-            if (!this.debugMode)
+            Quaternion rotation = transform.rotation;
+            Vector3 position = transform.position;
+            if (!debugMode)
             {
                 // Target distance grows with speed: at 40 units/s it is 30 + 40 * 0.75 = 60.
-                this.distance = 30f + this.carRigidbody.velocity.magnitude * this.distMultiplier;
+                distance = 30f + carRigidbody.velocity.magnitude * distMultiplier;
             }
             else
             {
-                this.distance = 100f + this.carRigidbody.velocity.magnitude * this.distMultiplier;
+                distance = 100f + carRigidbody.velocity.magnitude * distMultiplier;
             }
             // Eases 5% of the gap per frame toward the target, so distance changes smoothly and
             // the rate depends on frame rate, not time.
-            this.distanceSpeed = Mathf.Lerp(this.distanceSpeed, this.distance, 0.05f);
+            distanceSpeed = Mathf.Lerp(distanceSpeed, distance, 0.05f);
             // Offset keeps a fixed direction above and behind: with 60 the camera sits at (40, 60,
             // -40) from the car.
-            this.adjustment = new Vector3(this.distanceSpeed / 1.5f, this.distanceSpeed, -this.distanceSpeed / 1.5f);
+            adjustment = new Vector3(distanceSpeed / 1.5f, distanceSpeed, -distanceSpeed / 1.5f);
             // Outside this height band the camera keeps its last position and rotation, so it
             // stops following a car that falls or flies away.
-            if (this.car.transform.position.y > -10f)
+            if (car.transform.position.y > -10f)
             {
-                if (this.car.transform.position.y < 40f)
+                if (car.transform.position.y < 40f)
                 {
-                    position = (this.car.transform.position + this.adjustment);
-                    rotation = Quaternion.LookRotation(this.car.transform.position - position);
+                    position = car.transform.position + adjustment;
+                    rotation = Quaternion.LookRotation(car.transform.position - position);
                 }
             }
             //If shaking
@@ -132,43 +128,43 @@ public class CameraScript : Singleton<CameraScript>,IPUpdate
                 position += new Vector3(UnityEngine.Random.Range(-cameraShakeAmount, cameraShakeAmount), 0, UnityEngine.Random.Range(-cameraShakeAmount, cameraShakeAmount));
             // The intro orbit leaves lerpTimer at zero, so on leaving it the camera blends from
             // its last orbit offset to the follow position over LerpTime seconds.
-            if (this.lerpTimer < this.LerpTime)
+            if (lerpTimer < LerpTime)
             {
-                this.lerpTimer = Mathf.Clamp(this.lerpTimer + Time.deltaTime, 0f, this.LerpTime);
-                float time = this.lerpTimer / this.LerpTime;
+                lerpTimer = Mathf.Clamp(lerpTimer + Time.deltaTime, 0f, LerpTime);
+                float time = lerpTimer / LerpTime;
                 // The square root front-loads the blend, so the camera moves fastest at the start;
                 // at half time it has covered about 71%.
-                base.transform.position = Vector3.Slerp((this.lastStartPosition + this.car.transform.position), position, Mathf.Sqrt(time));
-                base.transform.rotation = Quaternion.LookRotation(this.car.transform.position - base.transform.position);
+                transform.position = Vector3.Slerp(lastStartPosition + car.transform.position, position, Mathf.Sqrt(time));
+                transform.rotation = Quaternion.LookRotation(car.transform.position - transform.position);
             }
             else
             {
-                base.transform.position = position;
-                base.transform.rotation = rotation;
+                transform.position = position;
+                transform.rotation = rotation;
             }
         }
         // Scales the light distance with camera height, so it grows as speed pulls the camera
         // back.
-        this.sunshineScript.CustomLightDistance = base.transform.position.y * 2.5f;
+        sunshineScript.CustomLightDistance = transform.position.y * 2.5f;
 
     }
 
     public void SetCamera()
     {
-        this.activeEffect.sharedMaterial.DOFade(0f, 2f).SetEase(Ease.InOutSine).OnComplete(delegate
+        activeEffect.sharedMaterial.DOFade(0f, 2f).SetEase(Ease.InOutSine).OnComplete(delegate
         {
-            this.activeEffect.enabled = false;
+            activeEffect.enabled = false;
         });
     }
 
     public void ResetCamera()
     {
-        if (this.activeEffect == null)
-            this.SetActiveScene(GameManager.LoadedGameScene);
+        if (activeEffect == null)
+            SetActiveScene(GameManager.LoadedGameScene);
 
-        this.activeEffect.sharedMaterial.color = new Color(1f, 1f, 1f, 1f);
-        this.activeEffect.enabled = true;
-        this.Init();
+        activeEffect.sharedMaterial.color = new Color(1f, 1f, 1f, 1f);
+        activeEffect.enabled = true;
+        Init();
     }
 
     public void CameraShake()
@@ -196,31 +192,31 @@ public class CameraScript : Singleton<CameraScript>,IPUpdate
 
     public void CameraFlash()
     {
-        this.lightFlash.SetActive(true);
+        lightFlash.SetActive(true);
         lightFlashCanvas.alpha = 1;
         // Ignores time scale, so the flash fades even while the game is paused.
-        this.lightFlashCanvas.DOFade(0f, 2f).SetUpdate(true).SetDelay(0.1f).OnComplete(delegate
+        lightFlashCanvas.DOFade(0f, 2f).SetUpdate(true).SetDelay(0.1f).OnComplete(delegate
         {
-            this.lightFlash.SetActive(false);
+            lightFlash.SetActive(false);
         });
     }
 
     protected void SetActiveScene(GameManager.GameScene scene)
     {
         // Turns both effects off; for scenes not listed, activeEffect keeps its previous value.
-        this.Sandstorm.enabled = false;
-        this.Snowstorm.enabled = false;
+        Sandstorm.enabled = false;
+        Snowstorm.enabled = false;
 
         switch (scene)
         {
             case GameManager.GameScene.Desert:
-                this.activeEffect = this.Sandstorm;
+                activeEffect = Sandstorm;
                 break;
             case GameManager.GameScene.Winter:
-                this.activeEffect = this.Snowstorm;
+                activeEffect = Snowstorm;
                 break;
             case GameManager.GameScene.Clean:
-                this.activeEffect = this.Snowstorm;
+                activeEffect = Snowstorm;
                 break;
         }
     }

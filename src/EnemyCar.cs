@@ -676,7 +676,7 @@ public class EnemyCar : MonoBehaviour, IPUpdate
     public void ExplosiveTriggered(Explosive explosive)
     {
         AddDamage(GameParams.barrelDamage, false);
-        Rigidbody.AddExplosionForce(7500.0f, explosive.transform.position, 10.0f, 0.0f, ForceMode.Impulse);
+        Rigidbody.AddExplosionForce(GameParams.barrelForce, explosive.transform.position, 10.0f, 0.0f, ForceMode.Impulse);
     }
 
     #endregion

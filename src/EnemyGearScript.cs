@@ -229,7 +229,7 @@ public class EnemyGearScript : MonoBehaviour, IPUpdate
                         // -15, -8, -1, 6 degrees.
                         for (int j = 0; j < fireBullets; j++)
                         {
-                            shotPos = -fireRadius / 2 + (j) * (fireRadius / fireBullets);
+                            shotPos = -fireRadius / 2 + j * (fireRadius / fireBullets);
 
                             castFrom = transform.position + adjustment;
                             raycastDir = target.transform.position - transform.position;

@@ -258,7 +258,7 @@ public class EnemyManager : Singleton<EnemyManager>, IPUpdate
     {
         GameObject carObject = Instantiate(Singleton<ItemManager>.Instance.enemyCarMesh[(int)id],
             Vector3.zero,
-            Quaternion.identity) as GameObject;
+            Quaternion.identity);
         // The instance is parented under the shared pool root and kept inactive until spawned.
         if (carObject != null)
         {

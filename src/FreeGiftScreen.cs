@@ -58,7 +58,7 @@ public class FreeGiftScreen : GameScreen
             float waitTime = Random.Range(0.1f, 0.3f);
             float xPos = Random.Range(-20.0f, -30.0f);
             cashTxt.text = Mathf.RoundToInt(shownCash).ToString();
-            var drop = (GameObject)Instantiate(oilDrop, Vector3.zero, Quaternion.identity);
+            var drop = Instantiate(oilDrop, Vector3.zero, Quaternion.identity);
             drop.GetComponent<RectTransform>().SetParent(freeGiftPanel, false);
             drop.GetComponent<RectTransform>().anchoredPosition = new Vector2(xPos, 55.0f);
             drop.GetComponent<RectTransform>().DOAnchorPos(new Vector2(xPos, -160.0f), waitTime);

@@ -22,7 +22,6 @@ public static class GameLayers
     public static readonly Layer CarsLayer = new Layer(8);
     public static readonly Layer EnemyCarsLayer = new Layer(9);
     public static readonly Layer UndestructableLayer = new Layer(10);
-    // Worm's ground mask 34816 is layers 11 and 15.
     public static readonly Layer TerrainLayer = new Layer(11);
     public static readonly Layer TerrainRampLayer = new Layer(12);
     public static readonly Layer TerrainWalkLayer = new Layer(15);

@@ -624,7 +624,7 @@ public class GearScript : MonoBehaviour, IPUpdate
                             // The spawn point is pushed ahead by a tenth of the car's velocity. At
                             // 30 units per second the rocket appears 3 units in front.
                             firePosition = transform.position + car.Rigidbody.velocity / 10;
-                            GameObject rpg = (GameObject)Instantiate(particle, firePosition + adjustment, Quaternion.identity);
+                            GameObject rpg = Instantiate(particle, firePosition + adjustment, Quaternion.identity);
                             // The aim is levelled to the gun's own height, so the rocket flies
                             // flat toward the last seen target position.
                             rpg.transform.LookAt(new Vector3(lastTargetPos.x, transform.position.y + adjustment.y, lastTargetPos.z));
@@ -920,7 +920,7 @@ public class GearScript : MonoBehaviour, IPUpdate
         switch (subCategory)
         {
             case SubCategory.Oil:
-                myDrop = (GameObject)Instantiate(particle, transform.position + adjustmentOil, Quaternion.Euler(new Vector3(90, 270, 0)));
+                myDrop = Instantiate(particle, transform.position + adjustmentOil, Quaternion.Euler(new Vector3(90, 270, 0)));
 
                 myDropScript = myDrop.GetComponent<GearDrop>();
                 myDropScript.randomMovement = true;
@@ -928,7 +928,7 @@ public class GearScript : MonoBehaviour, IPUpdate
                 SfxManager.Instance.PlaySFXAt(SfxManager.Type.Oil, 0.5f, Vector3.zero, true, true);
                 break;
             case SubCategory.Fallout:
-                myDrop = (GameObject)Instantiate(particle, transform.position, Quaternion.identity);
+                myDrop = Instantiate(particle, transform.position, Quaternion.identity);
 
                 myDropScript = myDrop.GetComponent<GearDrop>();
                 myDropScript.damageOnly = true;
@@ -936,7 +936,7 @@ public class GearScript : MonoBehaviour, IPUpdate
                 SfxManager.Instance.PlaySFXAt(SfxManager.Type.Fallout, 0.5f, transform.position, true, false);
                 break;
             case SubCategory.Smoke:
-                myDrop = (GameObject)Instantiate(particle, transform.position, Quaternion.identity);
+                myDrop = Instantiate(particle, transform.position, Quaternion.identity);
 
                 myDropScript = myDrop.GetComponent<GearDrop>();
                 myDropScript.randomMovement = false;
@@ -944,7 +944,7 @@ public class GearScript : MonoBehaviour, IPUpdate
                 SfxManager.Instance.PlaySFXAt(SfxManager.Type.Smoke, 0.25f, transform.position, false, true);
                 break;
             case SubCategory.Mines:
-                myDrop = (GameObject)Instantiate(particle, transform.position, Quaternion.identity);
+                myDrop = Instantiate(particle, transform.position, Quaternion.identity);
 
                 myDropScript = myDrop.GetComponent<GearDrop>();
                 myDropScript.damageOnly = true;
@@ -956,9 +956,9 @@ public class GearScript : MonoBehaviour, IPUpdate
                 sideSocketR = car.transform.FindChild("SideSocketR").transform.position;
                 // Two barrels spawn 2 units outside each side socket, with the offset turned by
                 // the gear's rotation. They are thrown outward at 10 units per second.
-                myDrop = (GameObject)Instantiate(particle, sideSocketL +
+                myDrop = Instantiate(particle, sideSocketL +
                     transform.rotation * adjustmentL, Quaternion.identity);
-                myDropR = (GameObject)Instantiate(particle, sideSocketR +
+                myDropR = Instantiate(particle, sideSocketR +
                     transform.rotation * adjustmentR, Quaternion.identity);
 
                 myDrop.GetComponent<Rigidbody>().velocity = -transform.right * 10f;
@@ -972,7 +972,7 @@ public class GearScript : MonoBehaviour, IPUpdate
                 SfxManager.Instance.PlaySFXAt(SfxManager.Type.Nitroglycerin, 0.8f, Vector3.zero, true, true);
                 break;
             default:
-                myDrop = (GameObject)Instantiate(particle, transform.position, Quaternion.identity);
+                myDrop = Instantiate(particle, transform.position, Quaternion.identity);
 
                 myDropScript = myDrop.GetComponent<GearDrop>();
                 myDropScript.randomMovement = false;

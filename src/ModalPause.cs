@@ -136,8 +136,6 @@ public class ModalPause : ModalScreen
                 missionsCompletedImg[i].enabled = false;
                 missionsFailedImg[i].enabled = false;
 
-                string languageCode = LocalizationManager.CurrentLanguageCode;
-
                 missionsSkipBtn[i].interactable = true;
             }
         }

@@ -4,7 +4,7 @@ using UnityEngine;
 using DG.Tweening;
 
 /// <summary>
-/// Class oh the screen manager who handles all the current screens.
+/// Class of the screen manager who handles all the current screens.
 /// You can access it via Singleton<ScreenManager>.Instance.
 /// </summary>
 public class ScreenManager : Singleton<ScreenManager> 
@@ -208,13 +208,13 @@ public class ScreenManager : Singleton<ScreenManager>
     public void CloseOverlay()
     {
         var height = canvasRoot.GetComponent<RectTransform>().rect.height;
-        ((Component)currentOverlay).GetComponent<RectTransform>().DOLocalMoveY(-height, 0.5f, true).OnComplete(DestroyOverlay);
+        currentOverlay.GetComponent<RectTransform>().DOLocalMoveY(-height, 0.5f, true).OnComplete(DestroyOverlay);
         currentOverlay.LeaveScreen();
     }
 
     private void DestroyOverlay()
     {
-        Destroy(((Component)currentOverlay).gameObject);
+        Destroy(currentOverlay.gameObject);
     }
 
     public void DismissModal(bool alsoDestroy = true)
@@ -225,7 +225,7 @@ public class ScreenManager : Singleton<ScreenManager>
 
             if (alsoDestroy)
             {
-                Destroy(((Component)currentModal).gameObject);
+                Destroy(currentModal.gameObject);
             }
         }
     }

@@ -189,7 +189,7 @@ public class Worm : MonoBehaviour, IPUpdate, IPFixedUpdate
         Agent.transform.localPosition = Agent.transform.localPosition.y * Vector3.up;
 
         RaycastHit hitInfo;
-        int layerMask = 34816;
+        int layerMask = GameLayers.TerrainLayer.Mask | GameLayers.TerrainWalkLayer.Mask;
         // Casts down from 6 units above for up to 40 units, so the trail sits on the ground under
         // the worm. With no hit it falls back to the worm's own position.
         if (Physics.Raycast(transform.position + Vector3.up * 6, Vector3.down, out hitInfo, 40, layerMask))
