@@ -10,8 +10,8 @@ using VoxelBusters.NativePlugins.Sharing;
 using Xunit;
 
 /// <summary>
-/// Jobs J1, J2, J3, J8, J15, J28, J29, J30 (intro, screens, modals, result and share, shop and
-/// settings, FPS label, language fixes, recording) and the rules behind them.
+/// The intro, screens, modals, result and share, shop and settings, FPS label, language fixes and
+/// recording, and the rules behind them.
 /// </summary>
 public class CoreScreensTests : GameTest
 {
@@ -27,7 +27,7 @@ public class CoreScreensTests : GameTest
     }
 
     [Fact]
-    public void J1_IntroLoadsTheGameShowsTheLogoThenFadesAndRemovesItself()
+    public void IntroLoadsTheGameShowsTheLogoThenFadesAndRemovesItself()
     {
         Host.Boot();
         Assert.NotNull(Object.FindObjectOfType<ScreenManager>());
@@ -49,7 +49,7 @@ public class CoreScreensTests : GameTest
     }
 
     [Fact]
-    public void J2_ScreensStartOnInGameAndChangeInOrderLoadingResultFromResources()
+    public void ScreensStartOnInGameAndChangeInOrderLoadingResultFromResources()
     {
         Assert.Equal(GameScreens.InGame, Current);
         GameScreen inGame = Screens.currentScreen;
@@ -75,7 +75,7 @@ public class CoreScreensTests : GameTest
     }
 
     [Fact]
-    public void J3_ModalsOpenInAllFormsAndDismissCallsBack()
+    public void ModalsOpenInAllFormsAndDismissCallsBack()
     {
         Screens.OpenModal(ModalScreen.ModalScreens.ModalShare, "data");
         var share = (ModalShare)Screens.currentModal;
@@ -120,7 +120,7 @@ public class CoreScreensTests : GameTest
     }
 
     [Fact]
-    public void J8_ResultShowsScoresRestartsAndShares()
+    public void ResultShowsScoresRestartsAndShares()
     {
         PlayerPrefs.SetInt("BestScore", 1000);
         Wasted();
@@ -157,7 +157,7 @@ public class CoreScreensTests : GameTest
     }
 
     [Fact]
-    public void J15_ShopShowsOffTheCarAndPicksTheGearSettingsToggle()
+    public void ShopShowsOffTheCarAndPicksTheGearSettingsToggle()
     {
         Host.Click("InGameScreen.OpenCarsScreen");
         Assert.Equal(GameScreens.Shop, Current);
@@ -193,14 +193,14 @@ public class CoreScreensTests : GameTest
     }
 
     [Fact]
-    public void J28_FpsLabelShowsMsAndFps()
+    public void FpsLabelShowsMsAndFps()
     {
         Host.Wait(2.0f);
         Assert.Contains(GUI.LastFrameLabels, l => l.StartsWith("16.7 ms (60 fps)"));
     }
 
     [Fact]
-    public void J29_LabelsTakeTheirLanguageValues()
+    public void LabelsTakeTheirLanguageValues()
     {
         foreach (var lang in new[] { ("de", 0), ("ru", 1), ("zh", 2), ("ja", 2) })
         {
@@ -218,7 +218,7 @@ public class CoreScreensTests : GameTest
     }
 
     [Fact]
-    public void J30_RecordingFollowsTheRunAndTheShareModalOpensEveryplay()
+    public void RecordingFollowsTheRunAndTheShareModalOpensEveryplay()
     {
         Assert.False(Everyplay.IsRecording);
         Host.Click("InGameScreen.StartGame");

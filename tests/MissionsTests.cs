@@ -7,7 +7,7 @@ using UnityEngine.Analytics;
 using Xunit;
 
 /// <summary>
-/// Jobs J9-J14 (pause, skips, missions, maps, oil shop, free gift) and the rules behind them.
+/// Pause, skips, missions, maps, oil shop and free gift, and the rules behind them.
 /// The first missions are the table's first set: any 3 cars (difficulty 0), 3 Death Buggies (1),
 /// 10 cars in one run (2).
 /// </summary>
@@ -69,7 +69,7 @@ public class MissionsTests : GameTest
     }
 
     [Fact]
-    public void J9_PauseShowsMissionsAndEscapeResumes()
+    public void PauseShowsMissionsAndEscapeResumes()
     {
         StartRun();
         CameraScript.Instance.CameraShake();
@@ -98,7 +98,7 @@ public class MissionsTests : GameTest
     }
 
     [Fact]
-    public void J10_SkipByVideoOnlyWhenReadyAndOncePerRun()
+    public void SkipByVideoOnlyWhenReadyAndOncePerRun()
     {
         StartRun();
         Game.playerCash = 0;
@@ -126,7 +126,7 @@ public class MissionsTests : GameTest
     }
 
     [Fact]
-    public void J11_DestroyedCarsCompleteAMissionThatPaysAndStartMenuShowsIt()
+    public void DestroyedCarsCompleteAMissionThatPaysAndStartMenuShowsIt()
     {
         StartRun();
         int cash = Game.playerCash;
@@ -152,7 +152,7 @@ public class MissionsTests : GameTest
     }
 
     [Fact]
-    public void J12_MapSnapsAndPlayStartsANewRunOnIt()
+    public void MapSnapsAndPlayStartsANewRunOnIt()
     {
         // The panel snaps to the map nearest its place: Winter first, Desert after a drag.
         foreach (GameManager.GameScene scene in new[] { GameManager.GameScene.Winter, GameManager.GameScene.Desert })
@@ -192,7 +192,7 @@ public class MissionsTests : GameTest
     }
 
     [Fact]
-    public void J13_OilShopPricesAndOnlyAPaidPurchaseCredits()
+    public void OilShopPricesAndOnlyAPaidPurchaseCredits()
     {
         Host.Click("InGameScreen.OpenCarsScreen");
         Host.Wait(0.2f);
@@ -220,7 +220,7 @@ public class MissionsTests : GameTest
     }
 
     [Fact]
-    public void J14_FreeGiftAddsQueuedCoinsAndReturnsToResult()
+    public void FreeGiftAddsQueuedCoinsAndReturnsToResult()
     {
         SetDateAgo("GiftDate", GameParams.giftInterval + 1);
         Host.Click("InGameScreen.OpenResultScreen");

@@ -9,7 +9,7 @@ using Enemy = EnemyManager.Enemy;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Jobs J4-J7 and J16-J27: the run and the world, started as a player would.
+/// The run and the world, started as a player would.
 /// </summary>
 public class RunWorldTests : GameTest
 {
@@ -104,7 +104,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J4_ArrowKeyOrStartButtonStartsARunWithTheSettings()
+    public void ArrowKeyOrStartButtonStartsARunWithTheSettings()
     {
         Host.Press(KeyCode.UpArrow);
         Host.Wait(0.2f);
@@ -137,7 +137,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J5_ScoreHudAndBlockedCar()
+    public void ScoreHudAndBlockedCar()
     {
         Quiet();
         StartRun();
@@ -168,7 +168,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J6_WastedBlastsTheNukeSavesTheScoreAndOpensTheResult()
+    public void WastedBlastsTheNukeSavesTheScoreAndOpensTheResult()
     {
         Quiet();
         UseGear(g => Is(g, GearScript.SubCategory.Nuclear));
@@ -190,7 +190,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J7_BustedAfterTheEmpsOneRescue()
+    public void BustedAfterTheEmpsOneRescue()
     {
         Quiet();
         UseGear(g => Is(g, GearScript.SubCategory.EMP));
@@ -213,7 +213,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J16_SpawnersPlaceCarsAheadTeleportAndReset()
+    public void SpawnersPlaceCarsAheadTeleportAndReset()
     {
         Quiet();
         EnemyRandomSpawner spawner = Object.FindObjectOfType<EnemyRandomSpawner>();
@@ -248,7 +248,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J17_EnemyCarsTakeImpactsAndExplodeOnce()
+    public void EnemyCarsTakeImpactsAndExplodeOnce()
     {
         Quiet();
         StartRun();
@@ -286,7 +286,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J18_APedestrianFacesThePlayerAndDiesWhenHit()
+    public void APedestrianFacesThePlayerAndDiesWhenHit()
     {
         Quiet();
         StartRun();
@@ -305,7 +305,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J19_TheWormFollowsAttacksAndKills()
+    public void TheWormFollowsAttacksAndKills()
     {
         Quiet();
         Worm worm = Object.FindObjectOfType<Worm>();
@@ -332,7 +332,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J20_TheHelicopterChasesAndTilts()
+    public void TheHelicopterChasesAndTilts()
     {
         Quiet();
         StartRun();
@@ -345,7 +345,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J21_EnemyGunsAndMinesHitThePlayer()
+    public void EnemyGunsAndMinesHitThePlayer()
     {
         Quiet();
         StartRun();
@@ -401,7 +401,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J22_PlayerGearFiresDropsAndBoosts()
+    public void PlayerGearFiresDropsAndBoosts()
     {
         Quiet();
         // A gun and a launcher, far from the world's origin: the rocket flies to the car it was
@@ -439,7 +439,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J23_TheCarWrapsAtTheBordersAndEnemiesShift()
+    public void TheCarWrapsAtTheBordersAndEnemiesShift()
     {
         Quiet();
         StartRun();
@@ -454,7 +454,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J24_WorldObjectsReactAndComeBackOnANewRun()
+    public void WorldObjectsReactAndComeBackOnANewRun()
     {
         Quiet();
         StartRun();
@@ -493,7 +493,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J25_TheCameraFollowsOrbitsShakesAndFlashes()
+    public void TheCameraFollowsOrbitsShakesAndFlashes()
     {
         Quiet();
         StartRun();
@@ -522,7 +522,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J26_SpawnPointsAreasAndIdentifiersFollowTheMap()
+    public void SpawnPointsAreasAndIdentifiersFollowTheMap()
     {
         Host.Click("InGameScreen.OpenMapScreen");
         Game.ChangeScene(GameManager.GameScene.Winter);
@@ -540,7 +540,7 @@ public class RunWorldTests : GameTest
     }
 
     [Fact]
-    public void J27_WheelTrailsGrowWhileDriving()
+    public void WheelTrailsGrowWhileDriving()
     {
         Quiet();
         StartRun();
