@@ -1061,13 +1061,13 @@ public class GearScript : MonoBehaviour, IPUpdate
 
             if ((hitCarObject.layer == GameLayers.EnemyCarsLayer.Value) && EnemyCar.GetCar(hitCarObject, out enemyCar))
             {
-                float distanceToIndex = (transform.position - colliders[i].transform.position).magnitude;
+                float distanceToCar = (transform.position - colliders[i].transform.position).magnitude;
                 Vector3 forceDir = hitCarObject.transform.position - transform.position; // Direction of the Force.
 
                 // The 1 + keeps the divisor non-zero when a car sits at the centre. Example: at 4
                 // units the factor is 300000 / 5 = 60000 and forceDir has length 4, giving an
                 // impulse of 240000. At 9 units it is 30000 × 9 = 270000.
-                Vector3 _force = forceDir * (300000 / (1 + distanceToIndex));
+                Vector3 _force = forceDir * (300000 / (1 + distanceToCar));
                 
                 ParticleManager.Instance.NewParticle
                         (ParticleManager.Type.DamageEmp, colliders[i].transform.position);
